@@ -1,0 +1,408 @@
+using System;
+using System.Security.Cryptography;
+using SpringCardPCSC;
+using System.Threading;
+using Newtonsoft.Json;
+using com.sylavel.DesfireWrapper.Card;
+using System.Security.Policy;
+using Newtonsoft.Json.Linq;
+using System.Windows.Forms;
+
+namespace com.sylavel.DesfireWrapper
+{
+    namespace Card
+    {
+        /// <summary>
+        /// Wraps one card on one reader. The PAN, UID and expiry values are cached per instance and
+        /// cleared by Disconnect.
+        /// </summary>
+        public class Card
+        {
+
+            public static TestDesfireWrapper CardForm;
+            public delegate int CardCommandDelegate();
+
+            public delegate void CardVoidDelegate();
+
+
+            private DesfireCard channel;
+            private const int APPLICATION_MASTER = 0x000000;
+            public SCardReader Reader { get; set; }
+
+            private string pan;
+            private DateTime expirationDate;
+            private string uid = null;
+            /// <summary>
+            /// A named system semaphore with one slot, so every card operation in every process
+            /// that uses this name runs one at a time. Each acquire is paired with a Release in a
+            /// finally block, so an exception cannot leave the slot held.
+            /// </summary>
+            private static Semaphore cardLock = new Semaphore(1, 1, "DesfireCard_Lock");
+
+            /// <summary>
+            /// A null reader leaves the channel null. Connect then returns false and Connected
+            /// stays false.
+            /// </summary>
+            internal Card(SCardReader reader)
+            {
+
+                if (reader != null)
+                {
+                    this.channel = new DesfireCard(reader);
+                }
+                this.Reader = reader;
+            }
+
+
+            internal virtual bool Connect()
+            {
+                if (channel == null)
+                {
+                    return false;
+                }
+
+                if (channel.Connected)
+                {
+                    return true;
+                }
+
+                return channel.Connect();
+            }
+
+            /// <summary>
+            /// A card only counts as connected once the channel is open and a non-null UID has been
+            /// read. Reading this property may therefore talk to the card.
+            /// </summary>
+            public virtual bool Connected
+            {
+                get
+                {
+                    return (channel != null && channel.Connected) && UID != null;
+                }
+            }
+
+            /// <summary>
+            /// Clears the channel, reader and cached values, so the instance cannot reconnect. A
+            /// new Card has to be created for the next insertion.
+            /// </summary>
+            internal virtual void Disconnect()
+            {
+                if (channel != null && channel.Connected)
+                {
+                    channel.Disconnect();
+                }
+                channel = null;
+                Reader = null;
+                uid = null;
+                pan = null;
+            }
+
+
+            public virtual string PAN
+            {
+                get
+                {
+                    if (pan == null)
+                    {
+                        cardLock.WaitOne();
+                        try
+                        {
+                            pan = "0000000000000000";
+
+                        }
+                        finally
+                        {
+                            cardLock.Release();
+                        }
+                    }
+                    return pan;
+                }
+            }
+
+            /// <summary>
+            /// The lock is taken on every read because nothing is cached here; the field is
+            /// overwritten each time.
+            /// </summary>
+            public virtual DateTime ExpirationDate
+            {
+                get
+                {
+                    cardLock.WaitOne();
+                    try
+                    {
+                        expirationDate = DateTime.MinValue;
+                    }
+                    finally
+                    {
+                        cardLock.Release();
+                    }
+                    return expirationDate;
+                }
+            }
+
+            /// <summary>
+            /// The UID is read only once and then cached. The master application (AID 0) must be
+            /// selected before GetVersion, and the UID comes from the version info.
+            /// </summary>
+            public virtual string UID
+            {
+                get
+                {
+                    if (uid == null)
+                    {
+                        cardLock.WaitOne();
+
+                        try
+                        {
+                            DF_VERSION_INFO versionInfo = new DF_VERSION_INFO();
+
+                            CardCommandDelegate selectApplication = () => channel.SelectApplication(APPLICATION_MASTER);
+                            CardVoidDelegate getVersion = () =>
+                            {
+                                channel.GetVersion(versionInfo);
+                            };
+                            Exec(selectApplication);
+                            ExecVoid(getVersion);
+                            var version = versionInfo.Uid();
+                            // An all-zero UID is treated as "no card", so it stays uncached and
+                            // the next read tries again.
+                            uid = version == "00000000000000" ? null : version;
+                        }
+                        finally
+                        {
+                            cardLock.Release();
+                        }
+                    }
+                    return uid;
+                }
+            }
+
+            /// <summary>
+            /// Formats the card, creates the application and a 100-byte standard file, changes key
+            /// 0, then writes the data. Formatting erases every application on the card, so any
+            /// data already there is lost.
+            /// </summary>
+            public string SelectApplication(uint appid, byte[] writedata)
+            {
+                cardLock.WaitOne();
+                try
+                {
+                    // This runs under the lock already held here. ChangeKey takes no lock itself,
+                    // so this call does not block.
+                    ChangeKey();
+
+                    //Creating Keys
+                    byte[] DES_KEY = new byte[]{
+                        0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
+
+                    byte[] DES_NEWKEY = new byte[] {
+                        0x01, 0x02, 0x03, 0x04, 0x05, 0x06, 0x07, 0x08, 0x09, 0x0A, 0x0B, 0x0C, 0x0D, 0x0E, 0x0F, 0x10 };
+
+                    var selectResult = channel.SelectApplication(APPLICATION_MASTER);
+                    var selectMessage = DesfireCard.GetErrorMessage(selectResult);
+
+                    // Formatting needs master-key authentication inside the selected master
+                    // application.
+                    channel.Authenticate(0, DES_KEY);
+                    var authenticateMessage = DesfireCard.GetErrorMessage(selectResult);
+
+                    var formatResult = channel.FormatPICC();
+                    var formatMessage = DesfireCard.GetErrorMessage(formatResult);
+
+                    Byte keyAndConfig = new Byte();
+                    Byte keyCount = new Byte();
+                    channel.GetKeySettings(ref keyAndConfig, ref keyCount);
+                    var keySettingsMessage = DesfireCard.GetErrorMessage(formatResult);
+
+                    var changeSettingsResult = channel.ChangeKeySettings(0x0);
+                    var changeSettingsMessage = DesfireCard.GetErrorMessage(changeSettingsResult);
+
+                    // The application is created with key settings 15 and one key.
+                    var createResult = channel.CreateApplication(appid, 15, 1);
+                    var createMessage = DesfireCard.GetErrorMessage(createResult);
+                    var selectAppResult = channel.SelectApplication(appid);
+                    var selectAppMessage = DesfireCard.GetErrorMessage(selectAppResult);
+
+                    //Creating standard File
+                    Byte FileId = 4;
+                    Byte CommMode = 3;
+                    UInt16 AccessRights = UInt16.Parse("0000", System.Globalization.NumberStyles.AllowHexSpecifier);
+                    var createFileResult = channel.CreateStdDataFile(FileId, CommMode, AccessRights, 100);
+                    var createFileMessage = DesfireCard.GetErrorMessage(createFileResult);
+
+                    var fileType = new Byte();
+                    var filesettings = channel.GetFileSettings(FileId,ref fileType, ref CommMode, ref AccessRights, null);
+                    var fileSettingsMessage = DesfireCard.GetErrorMessage(filesettings);
+
+
+                    //Changing Key...
+                    channel.Authenticate(0, DES_KEY);
+                    var reauthenticateMessage = DesfireCard.GetErrorMessage(filesettings);
+                    var changeKeyResult = channel.ChangeKey(0, DES_NEWKEY, null);
+                    var changeKeyMessage = DesfireCard.GetErrorMessage(changeKeyResult);
+
+                    // After the key change, the session has to authenticate with the new key
+                    // before writing.
+                    var newAuthenticateResult = channel.Authenticate(0, DES_NEWKEY);
+                    var newAuthenticateMessage = DesfireCard.GetErrorMessage(newAuthenticateResult);
+
+
+                    var numcode = channel.WriteData(FileId, CommMode, 0, (UInt32)100, writedata);
+
+                    var errormsg = DesfireCard.GetErrorMessage(numcode);
+
+                    if (numcode == 0)
+                        return "Success";
+                    else
+                        return "Error";
+                } catch (Exception)
+                {
+                    return "Error";
+                } finally
+                {
+                    cardLock.Release();
+                }
+            }
+
+            /// <summary>
+            /// Returns the decoded bytes on success, "" when there is no channel, and "Error" on a
+            /// failure code or exception.
+            /// </summary>
+            public string ReadData(uint appid)
+            {
+                cardLock.WaitOne();
+                try
+                {
+                    if (channel != null)
+                    {
+
+
+                        byte[] DES_KEY = new byte[]{
+                            0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
+
+                        byte[] DES_NEWKEY = new byte[] {
+                            0x01, 0x02, 0x03, 0x04, 0x05, 0x06, 0x07, 0x08, 0x09, 0x0A, 0x0B, 0x0C, 0x0D, 0x0E, 0x0F, 0x10 };
+
+                        channel.SelectApplication(appid);
+
+                        // This expects key 0 of the application to already be the key set by
+                        // SelectApplication.
+                        channel.Authenticate(0, DES_NEWKEY);
+
+                        // The buffer is fixed at 20 bytes. Bytes left unfilled stay zero and are
+                        // decoded as NUL characters in the returned string.
+                        Byte[] carddata = new Byte[20];
+                        UInt32 count = 0;
+
+                        var file_no = Convert.ToUInt32(0x0f);
+
+                        int numcode = channel.ReadData(4, file_no, carddata, ref count);
+
+                        var errorMessage = DesfireCard.GetErrorMessage(numcode);
+
+
+                        string str = System.Text.Encoding.UTF8.GetString(carddata);
+                        if (numcode == 0)
+                            return str;
+                        else
+                            return "Error";
+                    }
+                    return "";
+                } catch (Exception)
+                {
+                    return "Error";
+                }    finally
+                {
+                    cardLock.Release();
+                }
+            }
+
+            /// <summary>
+            /// Changes key 0 of the currently selected application only if authenticating with the
+            /// old key succeeds. It always returns "", whatever the result.
+            /// </summary>
+            public string ChangeKey()
+            {
+                Byte[] DES_KEY = new byte[]{
+                    0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
+
+                byte[] DES_NEWKEY = new byte[] {
+                    0x11, 0x12, 0x13, 0x14, 0x15, 0x16, 0x17, 0x18, 0x19, 0x1A, 0x1B, 0x1C, 0x1D, 0x1E, 0x1F, 0x20 };
+
+
+                var keyholding = channel.Authenticate(0, DES_KEY);
+
+                var keyholdstr = DesfireCard.GetErrorMessage(keyholding);
+
+                if (keyholding == 0)
+                {
+                    var keychange = channel.ChangeKey(0, DES_NEWKEY, null);
+
+                    var keychangestr = DesfireCard.GetErrorMessage(keychange);
+                }
+
+
+
+
+                return "";
+            }
+
+
+
+            void ExecVoid(CardVoidDelegate d)
+            {
+                d();
+            }
+
+            int Exec(CardCommandDelegate d)
+            {
+                return d();
+            }
+
+            /// <summary>
+            /// On any exception the card transaction is aborted before the exception is rethrown.
+            /// </summary>
+            int ExecInTx(CardCommandDelegate d)
+            {
+                try
+                {
+                    return Exec(d);
+                }
+                catch (Exception)
+                {
+                    channel.AbortTransaction();
+                    throw;
+                }
+            }
+
+            /// <summary>
+            /// Commits only after the command returns normally. A failure goes through the abort in
+            /// ExecInTx instead.
+            /// </summary>
+            int ExecTx(CardCommandDelegate d)
+            {
+                try
+                {
+                    int res = ExecInTx(d);
+                    channel.CommitTransaction();
+                    return res;
+                }
+                catch (Exception)
+                {
+                    throw;
+                }
+            }
+
+            /// <summary>
+            /// Code 12 gets its own message; every other code is handed to DesfireCard.
+            /// </summary>
+            public static string GetMessage(int? code)
+            {
+                if (code == 12)
+                    return "CardDevice : No changes done ";
+                return DesfireCard.GetErrorMessage(code);
+            }
+        }
+
+    }
+}

@@ -1,0 +1,24 @@
+using System;
+using System.Windows.Forms;
+
+namespace com.sylavel.DesfireWrapper
+{
+	static class Program
+	{
+		/// <summary>
+		/// Punto de entrada principal para la aplicación.
+		/// </summary>
+		[STAThread]
+		static void Main ()
+		{
+			
+
+			Application.EnableVisualStyles ();
+			Application.SetCompatibleTextRenderingDefault (false);
+			Application.Run (new com.sylavel.DesfireWrapper.TestDesfireWrapper ());
+
+
+
+		}
+	}
+}
