@@ -1,0 +1,52 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+
+namespace Tests
+{
+    /// <summary>One program started through the Chrome stand-in, in a fresh working folder.</summary>
+    sealed class Host : IDisposable
+    {
+        public static readonly string Bin = AppDomain.CurrentDomain.BaseDirectory;
+        public readonly string Folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+        readonly Process process;
+        readonly BlockingCollection<string> lines = new BlockingCollection<string>();
+
+        public Host(string exe, params (string, string)[] environment)
+        {
+            Directory.CreateDirectory(Folder);
+            var start = new ProcessStartInfo("mono", Path.Combine(Bin, "ChromeHost.exe") + " " + Path.Combine(Bin, exe))
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                WorkingDirectory = Folder
+            };
+            foreach (var (name, value) in environment)
+                start.EnvironmentVariables[name] = value;
+            process = Process.Start(start);
+            process.OutputDataReceived += (s, e) => { if (e.Data != null) lines.Add(e.Data); };
+            process.BeginOutputReadLine();
+        }
+
+        public void Send(string json)
+        {
+            process.StandardInput.WriteLine(json);
+            process.StandardInput.Flush();
+        }
+
+        /// <summary>The next line the program sent, or null when none comes in time.</summary>
+        public string Next(int seconds = 20)
+        {
+            return lines.TryTake(out var line, seconds * 1000) ? line : null;
+        }
+
+        public void Dispose()
+        {
+            try { process.StandardInput.Close(); } catch (IOException) { }
+            if (!process.WaitForExit(10000))
+                process.Kill();
+        }
+    }
+}
