@@ -2,6 +2,10 @@ using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using Newtonsoft.Json.Linq;
 
 namespace Tests
 {
@@ -42,11 +46,24 @@ namespace Tests
             return lines.TryTake(out var line, seconds * 1000) ? line : null;
         }
 
+        /// <summary>The plain text of a reply's AES value: the IV, then the CBC cipher text.</summary>
+        public static string Decrypt(string reply)
+        {
+            byte[] value = Convert.FromBase64String(JObject.Parse(reply)["value"].Value<string>());
+            using (var aes = Aes.Create())
+            {
+                aes.Key = Encoding.Default.GetBytes("KEY_PLACEHOLDER_");
+                aes.IV = value.Take(16).ToArray();
+                return Encoding.UTF8.GetString(aes.CreateDecryptor().TransformFinalBlock(value, 16, value.Length - 16));
+            }
+        }
+
         public void Dispose()
         {
             try { process.StandardInput.Close(); } catch (IOException) { }
             if (!process.WaitForExit(10000))
                 process.Kill();
+            Directory.Delete(Folder, true);
         }
     }
 }
