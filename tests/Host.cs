@@ -17,10 +17,11 @@ namespace Tests
         readonly Process process;
         readonly BlockingCollection<string> lines = new BlockingCollection<string>();
 
-        public Host(string exe, params (string, string)[] environment)
+        /// <param name="program">the program and its arguments, files of the test's output folder</param>
+        public Host(string program, params (string, string)[] environment)
         {
             Directory.CreateDirectory(Folder);
-            var start = new ProcessStartInfo("mono", Path.Combine(Bin, "ChromeHost.exe") + " " + Path.Combine(Bin, exe))
+            var start = new ProcessStartInfo("mono", string.Join(" ", ("ChromeHost.exe " + program).Split(' ').Select(file => Path.Combine(Bin, file))))
             {
                 UseShellExecute = false,
                 RedirectStandardInput = true,
@@ -57,6 +58,8 @@ namespace Tests
                 return Encoding.UTF8.GetString(aes.CreateDecryptor().TransformFinalBlock(value, 16, value.Length - 16));
             }
         }
+
+        public bool Ends(int seconds) => process.WaitForExit(seconds * 1000);
 
         public void Dispose()
         {

@@ -3,7 +3,7 @@
 // Starts PROGRAM, sends each line read from standard input to it as one native message
 // (4-byte little-endian length, then the UTF-8 JSON) and prints each message it sends back
 // as one line. When its input ends it closes the program's input and, as Chrome does when
-// the port closes, ends the program.
+// the port closes, ends the program; it ends when the program does.
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -64,6 +64,8 @@ static class ChromeHost
             Console.WriteLine(Encoding.UTF8.GetString(body));
             Console.Out.Flush();
         }
+        // the program has ended
+        Environment.Exit(0);
     }
 
     static bool ReadFully(Stream stream, byte[] buffer)

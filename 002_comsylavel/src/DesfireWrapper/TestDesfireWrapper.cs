@@ -227,7 +227,7 @@ namespace com.sylavel.DesfireWrapper
 
         private void ReadData_Click(object sender, EventArgs e)
         {
-            
+            ReadDataValue(insertedCard.ReadData(Convert.ToUInt32("343434")).TrimEnd('\0'));
         }
 
         public string Aes_Decrypt(byte[] cipherTextCombined)

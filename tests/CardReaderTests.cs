@@ -1,0 +1,155 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using com.sylavel.DesfireWrapper;
+using com.sylavel.DesfireWrapper.Card;
+using SpringCardPCSC;
+using Xunit;
+
+namespace Tests
+{
+    // One class, so that its tests run one after another: each cardreader ends any other.
+    public class CardReaderTests
+    {
+        const uint App = 343434;
+        const string Uid = "04A1B2C3D4E5F6";
+
+        static string NewCard()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
+            File.WriteAllText(path, "{\"Uid\":\"" + Uid + "\"}");
+            Environment.SetEnvironmentVariable("DESFIRE_CARD", path);
+            return path;
+        }
+
+        static string Reply(string method, string value) => "{\"method\":\"" + method + "\",\"value\":\"" + value + "\"}";
+
+        [Fact]
+        public void SavesTheNumberAndReportsTheCardComingAndGoing()
+        {
+            string card = NewCard();
+            using (var host = new Host("cardreader cardreader.exe", ("DESFIRE_CARD", card)))
+            {
+                // a new card holds no number yet
+                Assert.Equal(Reply("cardinserted", "removed"), host.Next());
+                host.Send("{\"command\":\"savetocardreader\",\"cid\":\"12345\"}");
+                Assert.Equal(Reply("cardreaderresponse", "Success"), host.Next());
+                host.Next();
+
+                File.Move(card, card + ".out");
+                Assert.Equal(Reply("cardinserted", "removed"), host.Next());
+                Assert.Equal(Reply("cardinserted", "removed"), host.Next());
+
+                File.Move(card + ".out", card);
+                string inserted = host.Next();
+                Assert.StartsWith("{\"method\":\"cardinserted\"", inserted);
+                Assert.Equal("12345", Host.Decrypt(inserted));
+
+                File.Delete(card);
+                Assert.Equal(Reply("cardinserted", "removed"), host.Next());
+                Assert.Equal(Reply("cardinserted", "removed"), host.Next());
+                host.Send("{\"command\":\"savetocardreader\",\"cid\":\"12345\"}");
+                Assert.Equal(Reply("cardreaderresponse", "removed"), host.Next());
+                // a newer cardreader ends this one
+                using (new Host("cardreader cardreader.exe", ("DESFIRE_CARD", card)))
+                    Assert.True(host.Ends(20));
+            }
+        }
+
+        [DllImport("libc")]
+        static extern int dup(int fd);
+
+        [DllImport("libc")]
+        static extern int dup2(int fd, int fd2);
+
+        static T Field<T>(object form, string name) => (T)form.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+
+        static void Click(Button button) => typeof(Button).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(button, new object[] { EventArgs.Empty });
+
+        [Fact]
+        public void FormButtonsSaveAndReadTheNumber()
+        {
+            File.Delete(NewCard());
+            // the form reads Chrome's messages in its constructor: give it none
+            int stdin = dup(0);
+            using (var none = File.OpenRead("/dev/null"))
+                dup2((int)none.SafeFileHandle.DangerousGetHandle(), 0);
+            TestDesfireWrapper form;
+            try
+            {
+                form = new TestDesfireWrapper();
+            }
+            finally
+            {
+                dup2(stdin, 0);
+            }
+
+            try
+            {
+                NewCard();
+                for (int i = 0; i < 50 && Field<object>(form, "insertedCard") == null; i++)
+                    Thread.Sleep(100);
+                Assert.Equal(SCardReader.Readers[0], Field<TextBox>(form, "TextBoxReader").Text);
+                Assert.Equal("3B8180018080", Field<TextBox>(form, "TextBoxATR").Text);
+                Assert.Equal(Uid, Field<TextBox>(form, "TextBoxUID").Text);
+                Field<TextBox>(form, "textBox1").Text = "777";
+                Click(Field<Button>(form, "SaveData"));
+                Click(Field<Button>(form, "ReadData"));
+                Assert.Equal("777", Field<RichTextBox>(form, "richTextBox1").Text);
+            }
+            finally
+            {
+                CardReader.StopPoll();
+                foreach (string handler in new[] { "OnCardChange", "OnReaderStatusChange", "OnError" })
+                    typeof(CardReader).GetField(handler, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            }
+        }
+
+        [Fact]
+        public void CardWritesOverAWrittenNumberAndReadsItBack()
+        {
+            NewCard();
+            var card = new Card(new SCardReader(SCardReader.Readers[0]));
+            card.Connect();
+            Assert.Equal("Error", card.ReadData(App));
+            Assert.Equal("Success", card.SelectApplication(App, Encoding.UTF8.GetBytes("123456789")));
+            Assert.Equal("Success", card.SelectApplication(App, Encoding.UTF8.GetBytes("12345")));
+            Assert.Equal("12345" + new string('\0', 15), card.ReadData(App));
+            card.Disconnect();
+            Assert.Equal("", card.ReadData(App));
+        }
+
+        [Fact]
+        public void OnlyAPresentPoweredCardOfTheCurrentReaderIsTaken()
+        {
+            NewCard();
+            var changes = new List<string>();
+            CardChangeHandler record = card => changes.Add(card == null ? "none" : card.UID);
+            CardReader.OnCardChange += record;
+            var status = typeof(CardReader).GetMethod("OnStatusChange", BindingFlags.Static | BindingFlags.NonPublic);
+            var reader = new SCardReader(SCardReader.Readers[0]);
+            Action<SCardReader, int> report = (from, state) => status.Invoke(null, new object[] { from, state, null });
+            try
+            {
+                report(reader, 0x10);
+                changes.Clear();
+                report(reader, 0x220); // mute
+                report(reader, 0x420); // unpowered
+                report(reader, 0x120); // in use
+                report(reader, 0x20);
+                report(new SCardReader("another reader"), 0x10);
+                report(reader, 0x10);
+                Assert.Equal(new[] { Uid, "none" }, changes);
+            }
+            finally
+            {
+                CardReader.OnCardChange -= record;
+            }
+        }
+    }
+}
