@@ -197,7 +197,7 @@ namespace PrintApp
         public PrintMessage ProcessMessage(JObject data)
         {
             #region hhh
-            return data.Value<PrintMessage>();
+            return data.ToObject<PrintMessage>();
             #endregion
         }
         public void WriteChromeApp(JToken data, JToken value)
