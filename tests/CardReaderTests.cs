@@ -39,7 +39,7 @@ namespace Tests
                 Assert.Equal(Reply("cardinserted", "removed"), host.Next());
                 host.Send("{\"command\":\"savetocardreader\",\"cid\":\"12345\"}");
                 Assert.Equal(Reply("cardreaderresponse", "Success"), host.Next());
-                host.Next();
+                host.Next(); // with a card in, the message loop writes and answers once more
 
                 File.Move(card, card + ".out");
                 Assert.Equal(Reply("cardinserted", "removed"), host.Next());
