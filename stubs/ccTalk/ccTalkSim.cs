@@ -32,11 +32,9 @@ class Acceptor
         Reset();
     }
 
-    // After a reset the device is inhibited, has no channel enabled and holds no events.
+    // After a reset the device holds no events; it starts inhibited, with no channel enabled.
     void Reset()
     {
-        accepting = false;
-        channelsEnabled = 0;
         counter = 0;
         events = new List<byte>(new byte[10]);
     }
