@@ -17,9 +17,9 @@ namespace SpringCardPCSC
 
     public static class SCARD
     {
-        public const int STATE_EMPTY = 0x0010;
-        public const int STATE_PRESENT = 0x0020;
-        public const int STATE_INUSE = 0x0100;
+        internal const int STATE_EMPTY = 0x0010;
+        internal const int STATE_PRESENT = 0x0020;
+        internal const int STATE_INUSE = 0x0100;
 
         static readonly string[] stateNames = { "IGNORE", "CHANGED", "UNKNOWN", "UNAVAILABLE", "EMPTY", "PRESENT", "ATRMATCH", "EXCLUSIVE", "INUSE", "MUTE", "UNPOWERED" };
 
