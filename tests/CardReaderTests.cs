@@ -27,8 +27,6 @@ namespace Tests
             return path;
         }
 
-        static string Reply(string method, string value) => "{\"method\":\"" + method + "\",\"value\":\"" + value + "\"}";
-
         [Fact]
         public void SavesTheNumberAndReportsTheCardComingAndGoing()
         {
@@ -36,14 +34,14 @@ namespace Tests
             using (var host = new Host("cardreader cardreader.exe", ("DESFIRE_CARD", card)))
             {
                 // a new card holds no number yet
-                Assert.Equal(Reply("cardinserted", "removed"), host.Next());
+                Assert.Equal(Host.Reply("cardinserted", "removed"), host.Next());
                 host.Send("{\"command\":\"savetocardreader\",\"cid\":\"12345\"}");
-                Assert.Equal(Reply("cardreaderresponse", "Success"), host.Next());
+                Assert.Equal(Host.Reply("cardreaderresponse", "Success"), host.Next());
                 host.Next(); // with a card in, the message loop writes and answers once more
 
                 File.Move(card, card + ".out");
-                Assert.Equal(Reply("cardinserted", "removed"), host.Next());
-                Assert.Equal(Reply("cardinserted", "removed"), host.Next());
+                Assert.Equal(Host.Reply("cardinserted", "removed"), host.Next());
+                Assert.Equal(Host.Reply("cardinserted", "removed"), host.Next());
 
                 File.Move(card + ".out", card);
                 string inserted = host.Next();
@@ -51,10 +49,10 @@ namespace Tests
                 Assert.Equal("12345", Host.Decrypt(inserted));
 
                 File.Delete(card);
-                Assert.Equal(Reply("cardinserted", "removed"), host.Next());
-                Assert.Equal(Reply("cardinserted", "removed"), host.Next());
+                Assert.Equal(Host.Reply("cardinserted", "removed"), host.Next());
+                Assert.Equal(Host.Reply("cardinserted", "removed"), host.Next());
                 host.Send("{\"command\":\"savetocardreader\",\"cid\":\"12345\"}");
-                Assert.Equal(Reply("cardreaderresponse", "removed"), host.Next());
+                Assert.Equal(Host.Reply("cardreaderresponse", "removed"), host.Next());
                 // a newer cardreader ends this one
                 using (new Host("cardreader cardreader.exe", ("DESFIRE_CARD", card)))
                     Assert.True(host.Ends(20));

@@ -47,6 +47,9 @@ namespace Tests
             return lines.TryTake(out var line, seconds * 1000) ? line : null;
         }
 
+        /// <summary>A reply as the programs write it.</summary>
+        public static string Reply(string method, string value) => "{\"method\":\"" + method + "\",\"value\":\"" + value + "\"}";
+
         /// <summary>The plain text of a reply's AES value: the IV, then the CBC cipher text.</summary>
         public static string Decrypt(string reply)
         {
