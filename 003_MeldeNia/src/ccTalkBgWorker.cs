@@ -155,6 +155,10 @@ namespace MeldeNia
             if (events == null)
                 return;
 
+            // a counter of 0 means the device was reset: nothing new to credit
+            if (events[0] == 0)
+                lastCounter = 0;
+
             int new_events = events[0] - lastCounter;
             if (new_events < 0)
                 new_events += 255;
