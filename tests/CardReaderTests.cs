@@ -99,6 +99,11 @@ namespace Tests
                 Click(Field<Button>(form, "SaveData"));
                 Click(Field<Button>(form, "ReadData"));
                 Assert.Equal("777", Field<RichTextBox>(form, "richTextBox1").Text);
+                Field<TextBox>(form, "textBox1").Text = "31";
+                Click(Field<Button>(form, "button1"));
+                Click(Field<Button>(form, "ReadData"));
+                // Read Data adds what it reads to the box
+                Assert.Equal("777" + "31", Field<RichTextBox>(form, "richTextBox1").Text);
             }
             finally
             {

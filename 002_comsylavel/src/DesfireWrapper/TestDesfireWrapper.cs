@@ -213,7 +213,7 @@ namespace com.sylavel.DesfireWrapper
 
         private void SelectApp(object sender, EventArgs e)
         {
-            
+            SaveData_Click(sender, e);
         }
 
         private void SaveData_Click(object sender, EventArgs e)
