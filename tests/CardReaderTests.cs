@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Runtime.Remoting.Metadata.W3cXsd2001;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using com.sylavel.DesfireWrapper;
 using com.sylavel.DesfireWrapper.Card;
@@ -35,9 +38,12 @@ namespace Tests
             {
                 // a new card holds no number yet
                 Assert.Equal(Host.Reply("cardinserted", "removed"), host.Next());
-                host.Send("{\"command\":\"savetocardreader\",\"cid\":\"12345\"}");
+                // two messages at once, the first over 500 ms after the start, the second within
+                // 500 ms of the first: each is answered once
+                Thread.Sleep(600);
+                host.Send("{\"command\":\"savetocardreader\",\"cid\":\"123456789\"}\n{\"command\":\"savetocardreader\",\"cid\":\"12345\"}");
                 Assert.Equal(Host.Reply("cardreaderresponse", "Success"), host.Next());
-                host.Next(); // with a card in, the message loop writes and answers once more
+                Assert.Equal(Host.Reply("cardreaderresponse", "Success"), host.Next());
 
                 File.Move(card, card + ".out");
                 Assert.Equal(Host.Reply("cardinserted", "removed"), host.Next());
@@ -65,6 +71,12 @@ namespace Tests
         [DllImport("libc")]
         static extern int dup2(int fd, int fd2);
 
+        [DllImport("libc")]
+        static extern int pipe(int[] fds);
+
+        [DllImport("libc")]
+        static extern int close(int fd);
+
         static T Field<T>(object form, string name) => (T)form.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
 
         static void Click(Button button) => typeof(Button).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(button, new object[] { EventArgs.Empty });
@@ -73,22 +85,16 @@ namespace Tests
         public void FormButtonsSaveAndReadTheNumber()
         {
             File.Delete(NewCard());
-            // the form reads Chrome's messages in its constructor: give it none
+            // Chrome keeps the connection open and sends nothing
             int stdin = dup(0);
-            using (var none = File.OpenRead("/dev/null"))
-                dup2((int)none.SafeFileHandle.DangerousGetHandle(), 0);
-            TestDesfireWrapper form;
+            var chrome = new int[2];
+            pipe(chrome);
+            dup2(chrome[0], 0);
             try
             {
-                form = new TestDesfireWrapper();
-            }
-            finally
-            {
-                dup2(stdin, 0);
-            }
-
-            try
-            {
+                var made = Task.Run(() => new TestDesfireWrapper());
+                Assert.True(made.Wait(20000), "the form is made while Chrome's connection is open");
+                TestDesfireWrapper form = made.Result;
                 NewCard();
                 for (int i = 0; i < 50 && Field<object>(form, "insertedCard") == null; i++)
                     Thread.Sleep(100);
@@ -107,11 +113,18 @@ namespace Tests
             }
             finally
             {
+                // Chrome's input ends, and with it the form's message loop
+                close(chrome[1]);
+                close(chrome[0]);
+                Thread.Sleep(500);
+                dup2(stdin, 0);
                 CardReader.StopPoll();
                 foreach (string handler in new[] { "OnCardChange", "OnReaderStatusChange", "OnError" })
                     typeof(CardReader).GetField(handler, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             }
         }
+
+        static byte[] Key(string setting) => SoapHexBinary.Parse(ConfigurationManager.AppSettings[setting]).Value;
 
         [Fact]
         public void CardWritesOverAWrittenNumberAndReadsItBack()
@@ -123,6 +136,13 @@ namespace Tests
             Assert.Equal("Success", card.SelectApplication(App, Encoding.UTF8.GetBytes("123456789")));
             Assert.Equal("Success", card.SelectApplication(App, Encoding.UTF8.GetBytes("12345")));
             Assert.Equal("12345" + new string('\0', 15), card.ReadData(App));
+            // the card takes the keys of the settings
+            var channel = new DesfireCard(card.Reader);
+            channel.Connect();
+            Assert.Equal(0, channel.Authenticate(0, Key("CardMasterKey")));
+            channel.SelectApplication(App);
+            Assert.Equal(0, channel.Authenticate(0, Key("CardKey")));
+            channel.Disconnect();
             card.Disconnect();
             Assert.Equal("", card.ReadData(App));
         }

@@ -350,7 +350,7 @@ namespace SpringCardPCSC
             return status;
         }
 
-        /// <summary>Writes length bytes at offset; bytes past the end of data are written as zero.</summary>
+        /// <summary>Writes the first length bytes of data at offset.</summary>
         public int WriteData(byte fileNo, byte commMode, uint offset, uint length, byte[] data)
         {
             return Run((memory, application) =>
@@ -359,7 +359,7 @@ namespace SpringCardPCSC
                 int status = Access(application, fileNo, offset + length, out file);
                 if (status == OPERATION_OK)
                     for (uint i = 0; i < length; i++)
-                        file.Data[offset + i] = i < data.Length ? data[i] : (byte)0;
+                        file.Data[offset + i] = data[i];
                 return status;
             }, true);
         }

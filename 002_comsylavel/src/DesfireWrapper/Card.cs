@@ -7,6 +7,8 @@ using com.sylavel.DesfireWrapper.Card;
 using System.Security.Policy;
 using Newtonsoft.Json.Linq;
 using System.Windows.Forms;
+using System.Configuration;
+using System.Runtime.Remoting.Metadata.W3cXsd2001;
 
 namespace com.sylavel.DesfireWrapper
 {
@@ -148,7 +150,7 @@ namespace com.sylavel.DesfireWrapper
             {
                 get
                 {
-                    if (uid == null)
+                    if (uid == null && channel != null)
                     {
                         cardLock.WaitOne();
 
@@ -178,9 +180,9 @@ namespace com.sylavel.DesfireWrapper
             }
 
             /// <summary>
-            /// Formats the card, creates the application and a 100-byte standard file, changes key
-            /// 0, then writes the data. Formatting erases every application on the card, so any
-            /// data already there is lost.
+            /// Sets the master key of a new card (ChangeKey), formats the card, creates the
+            /// application and a 100-byte standard file, changes key 0, then writes the data.
+            /// Formatting erases every application on the card, so any data already there is lost.
             /// </summary>
             public string SelectApplication(uint appid, byte[] writedata)
             {
@@ -195,24 +197,24 @@ namespace com.sylavel.DesfireWrapper
                     byte[] DES_KEY = new byte[]{
                         0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
 
-                    byte[] DES_NEWKEY = new byte[] {
-                        0x01, 0x02, 0x03, 0x04, 0x05, 0x06, 0x07, 0x08, 0x09, 0x0A, 0x0B, 0x0C, 0x0D, 0x0E, 0x0F, 0x10 };
+                    byte[] DES_NEWKEY = CardKey("CardKey");
+                    byte[] DES_MASTERKEY = CardKey("CardMasterKey");
 
                     var selectResult = channel.SelectApplication(APPLICATION_MASTER);
                     var selectMessage = DesfireCard.GetErrorMessage(selectResult);
 
                     // Formatting needs master-key authentication inside the selected master
                     // application.
-                    channel.Authenticate(0, DES_KEY);
-                    var authenticateMessage = DesfireCard.GetErrorMessage(selectResult);
+                    var authenticateResult = channel.Authenticate(0, DES_MASTERKEY);
+                    var authenticateMessage = DesfireCard.GetErrorMessage(authenticateResult);
 
                     var formatResult = channel.FormatPICC();
                     var formatMessage = DesfireCard.GetErrorMessage(formatResult);
 
                     Byte keyAndConfig = new Byte();
                     Byte keyCount = new Byte();
-                    channel.GetKeySettings(ref keyAndConfig, ref keyCount);
-                    var keySettingsMessage = DesfireCard.GetErrorMessage(formatResult);
+                    var keySettingsResult = channel.GetKeySettings(ref keyAndConfig, ref keyCount);
+                    var keySettingsMessage = DesfireCard.GetErrorMessage(keySettingsResult);
 
                     var changeSettingsResult = channel.ChangeKeySettings(0x0);
                     var changeSettingsMessage = DesfireCard.GetErrorMessage(changeSettingsResult);
@@ -236,8 +238,8 @@ namespace com.sylavel.DesfireWrapper
 
 
                     //Changing Key...
-                    channel.Authenticate(0, DES_KEY);
-                    var reauthenticateMessage = DesfireCard.GetErrorMessage(filesettings);
+                    var reauthenticateResult = channel.Authenticate(0, DES_KEY);
+                    var reauthenticateMessage = DesfireCard.GetErrorMessage(reauthenticateResult);
                     var changeKeyResult = channel.ChangeKey(0, DES_NEWKEY, null);
                     var changeKeyMessage = DesfireCard.GetErrorMessage(changeKeyResult);
 
@@ -247,7 +249,7 @@ namespace com.sylavel.DesfireWrapper
                     var newAuthenticateMessage = DesfireCard.GetErrorMessage(newAuthenticateResult);
 
 
-                    var numcode = channel.WriteData(FileId, CommMode, 0, (UInt32)100, writedata);
+                    var numcode = channel.WriteData(FileId, CommMode, 0, (UInt32)writedata.Length, writedata);
 
                     var errormsg = DesfireCard.GetErrorMessage(numcode);
 
@@ -280,8 +282,7 @@ namespace com.sylavel.DesfireWrapper
                         byte[] DES_KEY = new byte[]{
                             0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
 
-                        byte[] DES_NEWKEY = new byte[] {
-                            0x01, 0x02, 0x03, 0x04, 0x05, 0x06, 0x07, 0x08, 0x09, 0x0A, 0x0B, 0x0C, 0x0D, 0x0E, 0x0F, 0x10 };
+                        byte[] DES_NEWKEY = CardKey("CardKey");
 
                         channel.SelectApplication(appid);
 
@@ -326,8 +327,7 @@ namespace com.sylavel.DesfireWrapper
                 Byte[] DES_KEY = new byte[]{
                     0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
 
-                byte[] DES_NEWKEY = new byte[] {
-                    0x11, 0x12, 0x13, 0x14, 0x15, 0x16, 0x17, 0x18, 0x19, 0x1A, 0x1B, 0x1C, 0x1D, 0x1E, 0x1F, 0x20 };
+                byte[] DES_NEWKEY = CardKey("CardMasterKey");
 
 
                 var keyholding = channel.Authenticate(0, DES_KEY);
@@ -348,6 +348,14 @@ namespace com.sylavel.DesfireWrapper
             }
 
 
+
+            /// <summary>
+            /// A key of the card, kept as hex in the program's settings.
+            /// </summary>
+            static byte[] CardKey(string setting)
+            {
+                return SoapHexBinary.Parse(ConfigurationManager.AppSettings[setting]).Value;
+            }
 
             void ExecVoid(CardVoidDelegate d)
             {

@@ -17,7 +17,8 @@ namespace com.sylavel.DesfireWrapper
 {
 	public class TestDesfireWrapper : Form
 	{
-        bool CardInserted = false;
+        volatile bool CardInserted = false;
+        readonly object chromeLock = new object();
 		Card.Card insertedCard;
         private IContainer components;
         private Label LabelReader;
@@ -68,49 +69,53 @@ namespace com.sylavel.DesfireWrapper
             JObject readObj;
             
 
-            while ((readObj = ReadChromeApp()) != null)
+            // Chrome's messages are read on a thread of their own, so the form starts and
+            // card events reach it while Chrome keeps the connection open.
+            new Thread(() =>
             {
-                try
+                while ((readObj = ReadChromeApp()) != null)
                 {
-                    DateTime CurrentTime = DateTime.Now;
-                    double SpanMilliseconds = CurrentTime.Subtract(time).TotalMilliseconds;
-
-                    if(readObj["command"].Value<string>() == "savetocardreader" && SpanMilliseconds > 500)
+                    try
                     {
-                        if (insertedCard != null)
+                        DateTime CurrentTime = DateTime.Now;
+                        double SpanMilliseconds = CurrentTime.Subtract(time).TotalMilliseconds;
+
+                        if(readObj["command"].Value<string>() == "savetocardreader" && SpanMilliseconds > 500)
+                        {
+                            if (insertedCard != null)
+                            {
+                                string cid = readObj["cid"].Value<string>();
+                                Card.Card.CardForm = this;
+                                CardInserted = true;
+                                WriteChromeApp("cardreaderresponse", insertedCard.SelectApplication(Convert.ToUInt32("343434"), Encoding.UTF8.GetBytes(cid.ToString())));
+                            }
+                            else
+                            {
+                                WriteChromeApp("cardreaderresponse", "removed");
+                            }
+                            time = CurrentTime;
+                        }
+                        else if (insertedCard != null)
                         {
                             string cid = readObj["cid"].Value<string>();
                             Card.Card.CardForm = this;
+                            CardInserted = true;
                             WriteChromeApp("cardreaderresponse", insertedCard.SelectApplication(Convert.ToUInt32("343434"), Encoding.UTF8.GetBytes(cid.ToString())));
                         }
-                        else
+                        else if (CardInserted == true)
                         {
+                            CardInserted = false;
                             WriteChromeApp("cardreaderresponse", "removed");
                         }
-                        time = CurrentTime;
-                    }
 
-                    
-                    if (insertedCard != null)
-                    {
-                        string cid = readObj["cid"].Value<string>();
-                        Card.Card.CardForm = this;
-                        CardInserted = true;
-                        WriteChromeApp("cardreaderresponse", insertedCard.SelectApplication(Convert.ToUInt32("343434"), Encoding.UTF8.GetBytes(cid.ToString())));
                     }
-                    else if (CardInserted == true)
+                    catch (Exception)
                     {
-                        CardInserted = false;
-                        WriteChromeApp("cardreaderresponse", "removed");
+                        WriteChromeApp("cardreaderresponse", "Error");
                     }
-
-                }
-                catch (Exception)
-                {
-                    
-                }
                 
-            }
+                }
+            }) { IsBackground = true }.Start();
 
         }
 
@@ -183,6 +188,7 @@ namespace com.sylavel.DesfireWrapper
         private void Bwremoved_DoWork(object sender, DoWorkEventArgs e)
         {
             Thread.Sleep(2000);
+            lock (chromeLock)
             if (CardInserted == false)
             {
                 WriteChromeApp("cardinserted", "removed");
@@ -222,12 +228,16 @@ namespace com.sylavel.DesfireWrapper
 
             byte[] key = Encoding.UTF8.GetBytes(textBox1.Text);
 
-            var status = insertedCard.SelectApplication(Convert.ToUInt32("343434"), key);
+            if (insertedCard != null)
+            {
+                var status = insertedCard.SelectApplication(Convert.ToUInt32("343434"), key);
+            }
         }
 
         private void ReadData_Click(object sender, EventArgs e)
         {
-            ReadDataValue(insertedCard.ReadData(Convert.ToUInt32("343434")).TrimEnd('\0'));
+            if (insertedCard != null)
+                ReadDataValue(insertedCard.ReadData(Convert.ToUInt32("343434")).TrimEnd('\0'));
         }
 
         public string Aes_Decrypt(byte[] cipherTextCombined)
@@ -290,43 +300,38 @@ namespace com.sylavel.DesfireWrapper
             string responseStr = jsonObj.ToString(Formatting.None);
 
             byte[] buffer = Encoding.UTF8.GetBytes(responseStr);
-            Stream stdout = Console.OpenStandardOutput();
+            lock (chromeLock)
+            {
+                Stream stdout = Console.OpenStandardOutput();
 
-            // Write the message length first.
-            stdout.WriteByte((byte)((buffer.Length >> 0) & 0xFF));
-            stdout.WriteByte((byte)((buffer.Length >> 8) & 0xFF));
-            stdout.WriteByte((byte)((buffer.Length >> 16) & 0xFF));
-            stdout.WriteByte((byte)((buffer.Length >> 24) & 0xFF));
+                // Write the message length first.
+                stdout.WriteByte((byte)((buffer.Length >> 0) & 0xFF));
+                stdout.WriteByte((byte)((buffer.Length >> 8) & 0xFF));
+                stdout.WriteByte((byte)((buffer.Length >> 16) & 0xFF));
+                stdout.WriteByte((byte)((buffer.Length >> 24) & 0xFF));
 
 
-            // Write the contents of the message.
-            stdout.Write(buffer, 0, buffer.Length);
-            stdout.Flush();
-
+                // Write the contents of the message.
+                stdout.Write(buffer, 0, buffer.Length);
+                stdout.Flush();
+            }
         }
 
         public JObject ReadChromeApp()
         {
             
             Stream stdin = Console.OpenStandardInput();
-            char[] buffer;
+            byte[] buffer;
             byte[] bytes = new byte[4];
 
             // Read the incoming message length.
             stdin.Read(bytes, 0, 4);
             int LENGTH = BitConverter.ToInt32(bytes, 0);
-            buffer = new char[LENGTH];
 
-            //Main message
-            using (var sr = new StreamReader(stdin))
-            {
-                while (sr.Peek() >= 0)
-                {
-                    sr.Read(buffer, 0, buffer.Length);
-                }
-            }
+            //Main message: exactly LENGTH bytes, so that the next message stays in the stream
+            buffer = new BinaryReader(stdin).ReadBytes(LENGTH);
 
-            string message = new string(buffer);
+            string message = Encoding.UTF8.GetString(buffer);
 
             return JsonConvert.DeserializeObject<JObject>(message);
         }

@@ -71,7 +71,8 @@ namespace com.sylavel.DesfireWrapper.Card
                             if (currentCard != null)
                                 currentCard.Disconnect();
                             currentCard = null;
-                            OnCardChange(currentCard);
+                            if (OnCardChange != null)
+                                OnCardChange(currentCard);
                         }
                         else if (currentCard == null && (ReaderState & READER_STATE_MUTE) != READER_STATE_MUTE)
                         {
@@ -90,7 +91,8 @@ namespace com.sylavel.DesfireWrapper.Card
                                 card.Disconnect();
                                 currentCard = null;
                             }
-                            OnCardChange(currentCard);
+                            if (OnCardChange != null)
+                                OnCardChange(currentCard);
                         }
                     }
                 }
@@ -185,8 +187,10 @@ namespace com.sylavel.DesfireWrapper.Card
                     }
                 }
             }
-            catch (System.Exception)
+            catch (System.Exception e)
             {
+                if (OnError != null)
+                    OnError(e);
             }
         }
 
