@@ -6,6 +6,7 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using PrintApp;
 using Xunit;
@@ -31,6 +32,9 @@ namespace Tests
         [Fact]
         public void PrintsSlipsAndPayouts()
         {
+            // without its slip texts PrintApp does not start
+            using (var host = new Host("PrintApp.exe"))
+                Assert.True(host.Ends(20));
             var service = Process.Start(new ProcessStartInfo("mono", Path.Combine(Host.Bin, "SlipService.exe") + " 8017") { UseShellExecute = false });
             try
             {
@@ -39,19 +43,18 @@ namespace Tests
                     try { new WebClient().DownloadString("http://127.0.0.1:8017/sliptext"); break; } catch (WebException) { Thread.Sleep(100); }
                 using (var host = new Host("PrintApp.exe"))
                 {
-                    string slip = "\"slipid\":\"1500\",\"langid\":2,\"terminalid\":\"T1\"";
+                    string slip = "\"slipid\":\"1500\",\"langid\":2,\"terminalid\":\"Tür1\"";
                     host.Send("{\"command\":\"printslip\"," + slip + ",\"timezone\":3}");
                     Assert.Single(Printed(host.Folder, 1));
-                    host.Send("{\"command\":\"printslip\"," + slip + ",\"timezone\":-1}");
-                    Assert.Equal(2, Printed(host.Folder, 2).Length);
-                    host.Send("{\"command\":\"printsliptemp\"," + slip + ",\"timezone\":3}");
+                    // two requests at once
+                    host.Send("{\"command\":\"printslip\"," + slip + ",\"timezone\":-1}\n{\"command\":\"printsliptemp\"," + slip + ",\"timezone\":3}");
                     Assert.Equal(3, Printed(host.Folder, 3).Length);
                     host.Send("{\"command\":\"printpayout\",\"amount\":\"25.00\",\"token\":\"secret\",\"terminalid\":\"T1\",\"username\":\"kiosk\",\"currencyid\":\"1\",\"langid\":2,"
                         + "\"currencycode\":\"EUR\",\"parentbranchid\":\"7\",\"timezone\":3,\"customerid\":\"42\"}");
                     string[] reports = Printed(host.Folder, 4);
 
                     // the full slip, its rows in event date then time order
-                    Assert.StartsWith("BETTING SLIP\nSlip no. 1500\nTerminal T1\nSat 19.12 18:00 102 Linz - Salzburg\nOver/Under Over 1.85\nResult Under Score 1:0 State Lost\n"
+                    Assert.StartsWith("BETTING SLIP\nSlip no. 1500\nTerminal Tür1\nSat 19.12 18:00 102 Linz - Salzburg\nOver/Under Over 1.85\nResult Under Score 1:0 State Lost\n"
                         + "Sat 19.12 20:45 101 Wien - Graz\n", reports[0]);
                     // before its results
                     Assert.Equal(string.Join("\n", reports[0].Split('\n').Where(line => !line.StartsWith("Result "))), reports[1]);
@@ -117,6 +120,9 @@ namespace Tests
                 Assert.Equal(new[] { "noon", "late" }, matchRows.Select(r => r.EventName));
                 Assert.Equal(new[] { "/slipdetails/2/1500/3", "/slipdetails/2/1500/-1" }, server.Asked);
             }
+            // with the service down its error comes through, where there are retries after ten of them
+            Assert.Throws<WebException>(() => new SlipDetails2().GetSlipDetails2(1500, 2, 3, "7"));
+            Assert.True(Task.Run(() => Assert.Throws<WebException>(() => new SlipDetails().GetSlipDetails(1500, 2, 3))).Wait(30000));
         }
 
         [Fact]
@@ -130,6 +136,7 @@ namespace Tests
                 Assert.Equal(7, payout.BranchId);
                 Assert.Equal("99", payout.TicketNumber);
             }
+            Assert.True(Task.Run(() => Assert.Throws<WebException>(() => new PayOuts().GetPayOut("25.00", "tok", "T1", "kiosk", "1", 2, "EUR", "7", 3, 42))).Wait(30000));
         }
 
         [Fact]

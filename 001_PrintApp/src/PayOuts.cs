@@ -31,9 +31,9 @@ namespace PrintApp
                 }
                 catch (Exception ex)
                 {
-                    // Retries with no limit until a download succeeds, so the call blocks for as
-                    // long as the service stays unreachable.
-                    while (true)
+                    // Retries until a download succeeds, ten times at most; the last retry's
+                    // error is thrown.
+                    for (int retry = 1; ; retry++)
                     {
                         try
                         {
@@ -43,7 +43,8 @@ namespace PrintApp
                         }
                         catch (Exception ex2)
                         {
-
+                            if (retry == 10)
+                                throw;
                         }
                         // Waits one second between failed attempts.
                         System.Threading.Thread.Sleep(1000);

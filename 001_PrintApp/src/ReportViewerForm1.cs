@@ -175,23 +175,20 @@ namespace PrintApp
                 return null;
             }
 
-            StringBuilder message = new StringBuilder();
+            MemoryStream message = new MemoryStream();
             // Capped at 4096 so a large length does not allocate one huge array. Each read asks
-            // only for what is still missing.
-            char[] buffer = new char[Math.Min(length, 4096)];
-            using (StreamReader reader = new StreamReader(stdin))
+            // only for the bytes still missing, so the next message stays in the stream.
+            byte[] buffer = new byte[Math.Min(length, 4096)];
+            while (message.Length < length)
             {
-                while (message.Length < length)
+                int n = stdin.Read(buffer, 0, (int)Math.Min(buffer.Length, length - message.Length));
+                if (n <= 0)
                 {
-                    int n = reader.Read(buffer, 0, Math.Min(buffer.Length, length - message.Length));
-                    if (n <= 0)
-                    {
-                        break;
-                    }
-                    message.Append(buffer, 0, n);
+                    break;
                 }
+                message.Write(buffer, 0, n);
             }
-            return JsonConvert.DeserializeObject<JObject>(message.ToString());
+            return JsonConvert.DeserializeObject<JObject>(Encoding.UTF8.GetString(message.ToArray()));
             #endregion
         }
         public PrintMessage ProcessMessage(JObject data)
@@ -378,8 +375,8 @@ namespace PrintApp
             reportProcessor.PrintReport(this.reportViewer22.ReportSource, printerSettings);
         }
         /// <summary>
-        /// Loads the slip texts once at start-up. A failed download is swallowed so the helper
-        /// still runs, leaving html empty for the deserializer.
+        /// Loads the slip texts once at start-up. A failed download is thrown, as the reports
+        /// can't print without the texts.
         /// </summary>
         private void DownloadLangPack()
         {
@@ -393,6 +390,7 @@ namespace PrintApp
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
                 SlipText slptxt = JsonConvert.DeserializeObject<SlipText>(html);
                 // One instance is shared by all three report classes.

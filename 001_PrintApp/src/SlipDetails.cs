@@ -57,14 +57,14 @@ namespace PrintApp
                 }
                 catch (Exception)
                 {
-                    // After a first failure this retries every second with no limit until a
-                    // non-empty body arrives, so printing waits as long as the service stays down.
-                    while (true)
+                    // After a first failure this retries every second until a non-empty body
+                    // arrives, ten times at most; the last retry's error is thrown.
+                    for (int retry = 1; ; retry++)
                     {
                         try
                         {
                             html = client.DownloadString(System.Configuration.ConfigurationManager.AppSettings["SlipDetailUrl"] + LangId.ToString() + "/" + SlipId.ToString() + "/" + TimeZone.ToString());
-                            if(html!="")
+                            if(html!="" || retry == 10)
                             {
                                 break;
                             }
@@ -72,6 +72,8 @@ namespace PrintApp
                         }
                         catch (Exception)
                         {
+                            if (retry == 10)
+                                throw;
                         }
                         System.Threading.Thread.Sleep(1000);
                     }
@@ -119,7 +121,7 @@ namespace PrintApp
     {
         /// <summary>
         /// Same request as GetSlipDetails, but it keeps only rows whose MatchCode equals the
-        /// argument exactly. There is no retry: a failed download leaves html empty.
+        /// argument exactly. There is no retry: a failed download's error is thrown.
         /// </summary>
         [DataObjectMethod(DataObjectMethodType.Select)]
         public List<SlipDetail2> GetSlipDetails2(long SlipId, int LangId, int TimeZone,string MatchCode)
@@ -134,6 +136,7 @@ namespace PrintApp
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
 
                 return JsonConvert.DeserializeObject<List<SlipDetail2>>(html).Where(s=>s.MatchCode==MatchCode).OrderBy(o => o.EventTime).OrderBy(o => o.EventDate).ToList();
