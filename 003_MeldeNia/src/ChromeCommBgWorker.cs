@@ -76,16 +76,10 @@ namespace MeldeNia
             byte[] length = new byte[4];
             stdin.Read(length, 0, 4);
             int num = BitConverter.ToInt32(length, 0);
-            char[] buffer = new char[num];
-            using (var reader = new StreamReader(stdin))
-            {
-                while (reader.Peek() >= 0)
-                {
-                    reader.Read(buffer, 0, buffer.Length);
-                }
-            }
+            // exactly num bytes, so that the next message stays in the stream
+            byte[] buffer = new BinaryReader(stdin).ReadBytes(num);
 
-            string text = new string(buffer);
+            string text = Encoding.UTF8.GetString(buffer);
             log("[recv] " + text);
 
             return JsonConvert.DeserializeObject<JObject>(text);

@@ -61,7 +61,7 @@ namespace MeldeNia
                         }
                         if (coin != null && bill != null)
                             break;
-                        if (coin == null && bill == null)
+                        if (coin?.io != port && bill?.io != port)
                             port.Dispose();
                     }
                 }
@@ -86,7 +86,7 @@ namespace MeldeNia
                     for (int i = 0; i < 10; i++)
                     {
                         Thread.Sleep(500);
-                        if (bill.io.Connect())
+                        if ((bill ?? coin).io.Connect())
                             break;
                     }
                 }
@@ -143,7 +143,7 @@ namespace MeldeNia
         {
             // startup is now either triggered via department software
             // or sometimes fails due to USB-TTL issues; be safe
-            while (!startupFinished)
+            while (!startupFinished && IsBusy)
                 Thread.Sleep(100);
 
             coin?.ccModifyMasterInhibit(state);

@@ -17,7 +17,10 @@ namespace MeldeNia
 
         public ccTalkIo(string portName = null)
         {
-            this.port.PortName = portName;
+            if (portName != null)
+            {
+                this.port.PortName = portName;
+            }
             this.port.BaudRate = 9600;
             this.port.DataBits = 8;
             this.port.Parity = Parity.None;
@@ -69,9 +72,9 @@ namespace MeldeNia
 
             lock (this.portMutex)
             {
+                this.port.DiscardInBuffer();
                 this.port.Write(message, 0, message.Length);
 
-                this.port.DiscardInBuffer();
                 this.port.ReadTimeout = SerialStartTimeout;
 
                 byte[] readBuffer = new byte[255];
@@ -93,7 +96,7 @@ namespace MeldeNia
 
                         readBuffer[bufferIndex++] = tmpByte;
 
-                        if (bufferIndex >= 5 && (bufferIndex > 255 || readBuffer[1] + 5 == bufferIndex))
+                        if (bufferIndex >= 5 && (bufferIndex >= 255 || readBuffer[1] + 5 == bufferIndex))
                         {
                             nextCommandTime = DateTime.Now.AddMilliseconds(SerialStartTimeout);
 
