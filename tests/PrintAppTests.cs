@@ -147,11 +147,11 @@ namespace Tests
         }
 
         [Fact]
-        public void StartReport3PrintsTheTestTable()
+        public void StartTestTableReportPrintsTheTestTable()
         {
             File.Delete("printer.txt");
             using (new SlipServer(Rows))
-                new ReportViewerForm1().StartReport3("1500", "2", "3");
+                new ReportViewerForm1().StartTestTableReport("1500", "2", "3");
             Assert.Equal("7 noon   \n8 evening   \n7 late   \n\n", File.ReadAllText("printer.txt"));
             File.Delete("printer.txt");
         }

@@ -29,7 +29,7 @@ namespace PrintApp
                     // as a one-element list.
                     ws_result = "[" + client.DownloadString(ConfigurationManager.AppSettings["PayOutPrint"] + Amount + "/" + Token.ToString() + "/" + TerminalId + "/" + Username.ToString() + "/" + CurrencyId + "/" + LangId.ToString() + "/" + CurrencyCode.ToString() + "/" + ParentBranchId + "/" + TimeZone.ToString() + "/" + CustomerId.ToString()) + "]";
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     // Retries until a download succeeds, ten times at most; the last retry's
                     // error is thrown.
@@ -41,7 +41,7 @@ namespace PrintApp
                             if (ws_result != "")
                                 break;
                         }
-                        catch (Exception ex2)
+                        catch (Exception)
                         {
                             if (retry == 10)
                                 throw;

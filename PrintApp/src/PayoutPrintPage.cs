@@ -6,19 +6,19 @@ namespace PrintApp
     /// </summary>
     public partial class PayoutPrintPage : Telerik.Reporting.Report
     {
-        public static SlipText slptxt2;
+        public static SlipText slptxt;
 
         public PayoutPrintPage()
         {
             InitializeComponent();
 
             // The labels are the slip texts loaded at start-up.
-            titleTextBox.Value = slptxt2.PayoutTitle;
-            amountLabelTextBox.Value = slptxt2.Amount;
-            ticketNumberLabelTextBox.Value = slptxt2.TicketNumber;
-            branchLabelTextBox.Value = slptxt2.Branch;
-            terminalLabelTextBox.Value = slptxt2.Terminal;
-            dateLabelTextBox.Value = slptxt2.Date;
+            titleTextBox.Value = slptxt.PayoutTitle;
+            amountLabelTextBox.Value = slptxt.Amount;
+            ticketNumberLabelTextBox.Value = slptxt.TicketNumber;
+            branchLabelTextBox.Value = slptxt.Branch;
+            terminalLabelTextBox.Value = slptxt.Terminal;
+            dateLabelTextBox.Value = slptxt.Date;
         }
     }
 }

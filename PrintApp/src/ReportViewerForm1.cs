@@ -27,9 +27,9 @@ namespace PrintApp
         {
             InitializeComponent();
         }
-        Telerik.ReportViewer.WinForms.ReportViewer reportViewer11 = new Telerik.ReportViewer.WinForms.ReportViewer();
-        Telerik.ReportViewer.WinForms.ReportViewer reportViewer22 = new Telerik.ReportViewer.WinForms.ReportViewer();
-        Telerik.ReportViewer.WinForms.ReportViewer reportViewer33 = new Telerik.ReportViewer.WinForms.ReportViewer();
+        Telerik.ReportViewer.WinForms.ReportViewer slipReportViewer = new Telerik.ReportViewer.WinForms.ReportViewer();
+        Telerik.ReportViewer.WinForms.ReportViewer payoutReportViewer = new Telerik.ReportViewer.WinForms.ReportViewer();
+        Telerik.ReportViewer.WinForms.ReportViewer testTableReportViewer = new Telerik.ReportViewer.WinForms.ReportViewer();
         /// <summary>
         /// True only when the process token holds the Administrators role. Under UAC, a run that is
         /// not elevated returns false.
@@ -68,13 +68,13 @@ namespace PrintApp
                     }
                     else
                     {
-                        StartReport4(SlipId, LangId.ToString(), TimeZone.ToString(), TerminalId);
+                        StartSlipTempReport(SlipId, LangId.ToString(), TimeZone.ToString(), TerminalId);
                     }
                 }
                 else if (command == "printpayout")
                 {
-                    // If logging or StartReport2 throws, the catch reads the fields again and
-                    // calls StartReport2 once more.
+                    // If logging or StartPayoutReport throws, the catch reads the fields again and
+                    // calls StartPayoutReport once more.
                     try
                     {
                         StreamWriter swlog;
@@ -99,7 +99,7 @@ namespace PrintApp
                         {
                             // Records the failure in the same log. The writer is closed in both
                             // branches.
-                            swlog.WriteLine("printpayout ex:" + ex.Message.ToString());
+                            swlog.WriteLine("printpayout ex:" + ex.Message);
                             swlog.Close();
                         }
                         string Amount = commandln["amount"].Value<string>();
@@ -112,7 +112,7 @@ namespace PrintApp
                         // customerid must convert to a long; the other payout fields stay strings.
                         long CustomerId = commandln["customerid"].Value<long>();
                         
-                        StartReport2(Amount, Token, TerminalId, Username, CurrencyId, LangId, CurrencyCode, ParentBranchId, TimeZone, CustomerId);
+                        StartPayoutReport(Amount, Token, TerminalId, Username, CurrencyId, LangId, CurrencyCode, ParentBranchId, TimeZone, CustomerId);
                     }
                     catch (Exception)
                     {
@@ -124,7 +124,7 @@ namespace PrintApp
                         string CurrencyCode = commandln["currencycode"].Value<string>();
                         string ParentBranchId = commandln["parentbranchid"].Value<string>();
                         long CustomerId = commandln["customerid"].Value<long>();
-                        StartReport2(Amount, Token, TerminalId, Username, CurrencyId, LangId, CurrencyCode, ParentBranchId, TimeZone, CustomerId);
+                        StartPayoutReport(Amount, Token, TerminalId, Username, CurrencyId, LangId, CurrencyCode, ParentBranchId, TimeZone, CustomerId);
                     }
                 }
                 // This is a separate if rather than else-if, but the command names differ, so at
@@ -134,7 +134,7 @@ namespace PrintApp
                 {
                     string SlipId = commandln["slipid"].Value<string>();                    
                     string TerminalId = commandln["terminalid"].Value<string>();
-                    StartReport4(SlipId, LangId.ToString(), TimeZone.ToString(), TerminalId);
+                    StartSlipTempReport(SlipId, LangId.ToString(), TimeZone.ToString(), TerminalId);
                 }
             }
             #endregion
@@ -146,7 +146,7 @@ namespace PrintApp
         /// </summary>
         public JObject ReadChromeApp()
         {
-            #region old
+            #region read message
             Stream stdin = Console.OpenStandardInput();
 
             // Read messages from Chrome app            
@@ -193,13 +193,13 @@ namespace PrintApp
         }
         public PrintMessage ProcessMessage(JObject data)
         {
-            #region hhh
+            #region process message
             return data.ToObject<PrintMessage>();
             #endregion
         }
         public void WriteChromeApp(JToken data, JToken value)
         {
-            #region ccc
+            #region write message
             // Send back message to Chrome app
             JObject json = new JObject();
             json["method"] = data;
@@ -222,7 +222,7 @@ namespace PrintApp
         /// Prints the SlipTempPrint report to the default printer. The request is logged first, and
         /// a logging failure is rethrown, so nothing prints.
         /// </summary>
-        public void StartReport4(string SlipId, string LangId, string TimeZone, string TerminalId)
+        public void StartSlipTempReport(string SlipId, string LangId, string TimeZone, string TerminalId)
         {
             try
             {
@@ -255,7 +255,7 @@ namespace PrintApp
             typeReportSource.Parameters.Add(new Telerik.Reporting.Parameter("TerminalId", TerminalId));
             
             // The viewer only holds the report source here; the processor prints it directly.
-            this.reportViewer11.ReportSource = typeReportSource;
+            this.slipReportViewer.ReportSource = typeReportSource;
 
             Telerik.Reporting.Processing.ReportProcessor reportProcessor = new Telerik.Reporting.Processing.ReportProcessor();
             // A new PrinterSettings targets the system default printer.
@@ -264,10 +264,10 @@ namespace PrintApp
             // controller shows.
             System.Drawing.Printing.PrintController customPrintController = new System.Drawing.Printing.StandardPrintController();
             reportProcessor.PrintController = customPrintController;
-            reportProcessor.PrintReport(this.reportViewer11.ReportSource, printerSettings);
+            reportProcessor.PrintReport(this.slipReportViewer.ReportSource, printerSettings);
         }
         /// <summary>
-        /// Same as StartReport4 but with the SlipPrintPage layout.
+        /// Same as StartSlipTempReport but with the SlipPrintPage layout.
         /// </summary>
         public void StartReport(string SlipId, string LangId, string TimeZone, string TerminalId)
         {
@@ -299,18 +299,18 @@ namespace PrintApp
             typeReportSource.Parameters.Add(new Telerik.Reporting.Parameter("TimeZone", TimeZone));
             typeReportSource.Parameters.Add(new Telerik.Reporting.Parameter("TerminalId", TerminalId));
             
-            this.reportViewer11.ReportSource = typeReportSource;
+            this.slipReportViewer.ReportSource = typeReportSource;
 
             Telerik.Reporting.Processing.ReportProcessor reportProcessor = new Telerik.Reporting.Processing.ReportProcessor();
             System.Drawing.Printing.PrinterSettings printerSettings = new System.Drawing.Printing.PrinterSettings();
             System.Drawing.Printing.PrintController customPrintController = new System.Drawing.Printing.StandardPrintController();
             reportProcessor.PrintController = customPrintController;
-            reportProcessor.PrintReport(this.reportViewer11.ReportSource, printerSettings);
+            reportProcessor.PrintReport(this.slipReportViewer.ReportSource, printerSettings);
         }
         /// <summary>
         /// Prints the testtable report without logging and without a terminal id.
         /// </summary>
-        public void StartReport3(string SlipId, string LangId, string TimeZone)
+        public void StartTestTableReport(string SlipId, string LangId, string TimeZone)
         {
             Telerik.Reporting.TypeReportSource typeReportSource = new Telerik.Reporting.TypeReportSource();
             typeReportSource.TypeName = typeof(testtable).AssemblyQualifiedName;
@@ -318,19 +318,19 @@ namespace PrintApp
             typeReportSource.Parameters.Add(new Telerik.Reporting.Parameter("SlipId", SlipId));
             typeReportSource.Parameters.Add(new Telerik.Reporting.Parameter("LangId", LangId));
             typeReportSource.Parameters.Add(new Telerik.Reporting.Parameter("TimeZone", TimeZone));
-            this.reportViewer33.ReportSource = typeReportSource;
+            this.testTableReportViewer.ReportSource = typeReportSource;
 
             Telerik.Reporting.Processing.ReportProcessor reportProcessor = new Telerik.Reporting.Processing.ReportProcessor();
             System.Drawing.Printing.PrinterSettings printerSettings = new System.Drawing.Printing.PrinterSettings();
             System.Drawing.Printing.PrintController customPrintController = new System.Drawing.Printing.StandardPrintController();
             reportProcessor.PrintController = customPrintController;
-            reportProcessor.PrintReport(this.reportViewer33.ReportSource, printerSettings);
+            reportProcessor.PrintReport(this.testTableReportViewer.ReportSource, printerSettings);
         }
         /// <summary>
         /// Prints a payout receipt with PayoutPrintPage. LangId and TimeZone reach the report as
         /// int and CustomerId as long; the rest are strings.
         /// </summary>
-        public void StartReport2(string Amount, string Token, string TerminalId, string Username, string CurrencyId, int LangId, string CurrencyCode, string ParentBranchId, int TimeZone, long CustomerId)
+        public void StartPayoutReport(string Amount, string Token, string TerminalId, string Username, string CurrencyId, int LangId, string CurrencyCode, string ParentBranchId, int TimeZone, long CustomerId)
         {
             try
             {
@@ -366,13 +366,13 @@ namespace PrintApp
             typeReportSource.Parameters.Add(new Telerik.Reporting.Parameter("ParentBranchId", ParentBranchId));
             typeReportSource.Parameters.Add(new Telerik.Reporting.Parameter("TimeZone", TimeZone));
             typeReportSource.Parameters.Add(new Telerik.Reporting.Parameter("CustomerId", CustomerId));
-            this.reportViewer22.ReportSource = typeReportSource;
+            this.payoutReportViewer.ReportSource = typeReportSource;
 
             Telerik.Reporting.Processing.ReportProcessor reportProcessor = new Telerik.Reporting.Processing.ReportProcessor();
             System.Drawing.Printing.PrinterSettings printerSettings = new System.Drawing.Printing.PrinterSettings();
             System.Drawing.Printing.PrintController customPrintController = new System.Drawing.Printing.StandardPrintController();
             reportProcessor.PrintController = customPrintController;
-            reportProcessor.PrintReport(this.reportViewer22.ReportSource, printerSettings);
+            reportProcessor.PrintReport(this.payoutReportViewer.ReportSource, printerSettings);
         }
         /// <summary>
         /// Loads the slip texts once at start-up. A failed download is thrown, as the reports
@@ -396,7 +396,7 @@ namespace PrintApp
                 // One instance is shared by all three report classes.
                 SlipPrintPage.slptxt = slptxt;
                 SlipTempPrint.slptxt = slptxt;
-                PayoutPrintPage.slptxt2 = slptxt;
+                PayoutPrintPage.slptxt = slptxt;
             }
         }        
     }
