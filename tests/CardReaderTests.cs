@@ -101,15 +101,15 @@ namespace Tests
                 Assert.Equal(SCardReader.Readers[0], Field<TextBox>(form, "TextBoxReader").Text);
                 Assert.Equal("3B8180018080", Field<TextBox>(form, "TextBoxATR").Text);
                 Assert.Equal(Uid, Field<TextBox>(form, "TextBoxUID").Text);
-                Field<TextBox>(form, "textBox1").Text = "777";
+                Field<TextBox>(form, "TextBoxCustomerNumber").Text = "777";
                 Click(Field<Button>(form, "SaveData"));
                 Click(Field<Button>(form, "ReadData"));
-                Assert.Equal("777", Field<RichTextBox>(form, "richTextBox1").Text);
-                Field<TextBox>(form, "textBox1").Text = "31";
-                Click(Field<Button>(form, "button1"));
+                Assert.Equal("777", Field<RichTextBox>(form, "RichTextBoxReadData").Text);
+                Field<TextBox>(form, "TextBoxCustomerNumber").Text = "31";
+                Click(Field<Button>(form, "ButtonSelectApp"));
                 Click(Field<Button>(form, "ReadData"));
                 // Read Data adds what it reads to the box
-                Assert.Equal("777" + "31", Field<RichTextBox>(form, "richTextBox1").Text);
+                Assert.Equal("777" + "31", Field<RichTextBox>(form, "RichTextBoxReadData").Text);
             }
             finally
             {

@@ -38,12 +38,12 @@ namespace com.sylavel.DesfireWrapper
         private TextBox TextBoxATR;
         private Label LabelATR;
         private SplitContainer SplitContainterMainPanel;
-        private Button button1;
-        private TextBox textBox1;
+        private Button ButtonSelectApp;
+        private TextBox TextBoxCustomerNumber;
         private Button SaveData;
-        private Label label1;
+        private Label LabelCustomerNumber;
         private Button ReadData;
-        private RichTextBox richTextBox1;
+        private RichTextBox RichTextBoxReadData;
 
         public TestDesfireWrapper ()
 		{
@@ -87,7 +87,7 @@ namespace com.sylavel.DesfireWrapper
                                 string cid = readObj["cid"].Value<string>();
                                 Card.Card.CardForm = this;
                                 CardInserted = true;
-                                WriteChromeApp("cardreaderresponse", insertedCard.SelectApplication(Convert.ToUInt32("343434"), Encoding.UTF8.GetBytes(cid.ToString())));
+                                WriteChromeApp("cardreaderresponse", insertedCard.SelectApplication(343434, Encoding.UTF8.GetBytes(cid)));
                             }
                             else
                             {
@@ -100,7 +100,7 @@ namespace com.sylavel.DesfireWrapper
                             string cid = readObj["cid"].Value<string>();
                             Card.Card.CardForm = this;
                             CardInserted = true;
-                            WriteChromeApp("cardreaderresponse", insertedCard.SelectApplication(Convert.ToUInt32("343434"), Encoding.UTF8.GetBytes(cid.ToString())));
+                            WriteChromeApp("cardreaderresponse", insertedCard.SelectApplication(343434, Encoding.UTF8.GetBytes(cid)));
                         }
                         else if (CardInserted == true)
                         {
@@ -148,7 +148,7 @@ namespace com.sylavel.DesfireWrapper
                     if(insertedCard != null && TextBoxUID.Text != "")
                     {
                         Card.Card.CardForm = this;
-                        var Data = insertedCard.ReadData(Convert.ToUInt32("343434"));
+                        var Data = insertedCard.ReadData(343434);
 
                         var strData = ((JToken)Data).ToString(Formatting.None);
                         var cid = strData.Substring(1, strData.IndexOf("u")-2);
@@ -226,18 +226,18 @@ namespace com.sylavel.DesfireWrapper
         {
             Card.Card.CardForm = this;
 
-            byte[] key = Encoding.UTF8.GetBytes(textBox1.Text);
+            byte[] key = Encoding.UTF8.GetBytes(TextBoxCustomerNumber.Text);
 
             if (insertedCard != null)
             {
-                var status = insertedCard.SelectApplication(Convert.ToUInt32("343434"), key);
+                insertedCard.SelectApplication(343434, key);
             }
         }
 
         private void ReadData_Click(object sender, EventArgs e)
         {
             if (insertedCard != null)
-                ReadDataValue(insertedCard.ReadData(Convert.ToUInt32("343434")).TrimEnd('\0'));
+                ReadDataValue(insertedCard.ReadData(343434).TrimEnd('\0'));
         }
 
         public string Aes_Decrypt(byte[] cipherTextCombined)
@@ -284,11 +284,11 @@ namespace com.sylavel.DesfireWrapper
 
         public void WriteData(string value)
         {
-            textBox1.Text += value;
+            TextBoxCustomerNumber.Text += value;
         }
         public void ReadDataValue(string value)
         {
-            richTextBox1.Text += value;
+            RichTextBoxReadData.Text += value;
         }
 
         public void WriteChromeApp(JToken data, JToken value)
@@ -415,12 +415,12 @@ namespace com.sylavel.DesfireWrapper
             this.TextBoxATR = new System.Windows.Forms.TextBox();
             this.LabelATR = new System.Windows.Forms.Label();
             this.SplitContainterMainPanel = new System.Windows.Forms.SplitContainer();
-            this.button1 = new System.Windows.Forms.Button();
-            this.textBox1 = new System.Windows.Forms.TextBox();
+            this.ButtonSelectApp = new System.Windows.Forms.Button();
+            this.TextBoxCustomerNumber = new System.Windows.Forms.TextBox();
             this.SaveData = new System.Windows.Forms.Button();
-            this.label1 = new System.Windows.Forms.Label();
+            this.LabelCustomerNumber = new System.Windows.Forms.Label();
             this.ReadData = new System.Windows.Forms.Button();
-            this.richTextBox1 = new System.Windows.Forms.RichTextBox();
+            this.RichTextBoxReadData = new System.Windows.Forms.RichTextBox();
             ((System.ComponentModel.ISupportInitialize)(this.SplitContainterMainPanel)).BeginInit();
             this.SplitContainterMainPanel.Panel1.SuspendLayout();
             this.SplitContainterMainPanel.SuspendLayout();
@@ -571,7 +571,7 @@ namespace com.sylavel.DesfireWrapper
             // 
             // SplitContainterMainPanel.Panel1
             // 
-            this.SplitContainterMainPanel.Panel1.Controls.Add(this.button1);
+            this.SplitContainterMainPanel.Panel1.Controls.Add(this.ButtonSelectApp);
             this.SplitContainterMainPanel.Panel1.Controls.Add(this.TextBoxBalance);
             this.SplitContainterMainPanel.Panel1.Controls.Add(this.TextBoxATR);
             this.SplitContainterMainPanel.Panel1.Controls.Add(this.LabelATR);
@@ -593,22 +593,22 @@ namespace com.sylavel.DesfireWrapper
             this.SplitContainterMainPanel.SplitterDistance = 452;
             this.SplitContainterMainPanel.TabIndex = 46;
             // 
-            // button1
+            // ButtonSelectApp
             // 
-            this.button1.Location = new System.Drawing.Point(298, 182);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(102, 20);
-            this.button1.TabIndex = 47;
-            this.button1.Text = "Select App";
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new System.EventHandler(this.SelectApp);
+            this.ButtonSelectApp.Location = new System.Drawing.Point(298, 182);
+            this.ButtonSelectApp.Name = "ButtonSelectApp";
+            this.ButtonSelectApp.Size = new System.Drawing.Size(102, 20);
+            this.ButtonSelectApp.TabIndex = 47;
+            this.ButtonSelectApp.Text = "Select App";
+            this.ButtonSelectApp.UseVisualStyleBackColor = true;
+            this.ButtonSelectApp.Click += new System.EventHandler(this.SelectApp);
             // 
-            // textBox1
+            // TextBoxCustomerNumber
             // 
-            this.textBox1.Location = new System.Drawing.Point(594, 40);
-            this.textBox1.Name = "textBox1";
-            this.textBox1.Size = new System.Drawing.Size(168, 31);
-            this.textBox1.TabIndex = 47;
+            this.TextBoxCustomerNumber.Location = new System.Drawing.Point(594, 40);
+            this.TextBoxCustomerNumber.Name = "TextBoxCustomerNumber";
+            this.TextBoxCustomerNumber.Size = new System.Drawing.Size(168, 31);
+            this.TextBoxCustomerNumber.TabIndex = 47;
             // 
             // SaveData
             // 
@@ -620,14 +620,14 @@ namespace com.sylavel.DesfireWrapper
             this.SaveData.UseVisualStyleBackColor = true;
             this.SaveData.Click += new System.EventHandler(this.SaveData_Click);
             // 
-            // label1
+            // LabelCustomerNumber
             // 
-            this.label1.AutoSize = true;
-            this.label1.Location = new System.Drawing.Point(496, 45);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(191, 25);
-            this.label1.TabIndex = 49;
-            this.label1.Text = "Customer Number:";
+            this.LabelCustomerNumber.AutoSize = true;
+            this.LabelCustomerNumber.Location = new System.Drawing.Point(496, 45);
+            this.LabelCustomerNumber.Name = "LabelCustomerNumber";
+            this.LabelCustomerNumber.Size = new System.Drawing.Size(191, 25);
+            this.LabelCustomerNumber.TabIndex = 49;
+            this.LabelCustomerNumber.Text = "Customer Number:";
             // 
             // ReadData
             // 
@@ -639,24 +639,24 @@ namespace com.sylavel.DesfireWrapper
             this.ReadData.UseVisualStyleBackColor = true;
             this.ReadData.Click += new System.EventHandler(this.ReadData_Click);
             // 
-            // richTextBox1
+            // RichTextBoxReadData
             // 
-            this.richTextBox1.Location = new System.Drawing.Point(594, 66);
-            this.richTextBox1.Name = "richTextBox1";
-            this.richTextBox1.Size = new System.Drawing.Size(166, 36);
-            this.richTextBox1.TabIndex = 51;
-            this.richTextBox1.Text = "";
+            this.RichTextBoxReadData.Location = new System.Drawing.Point(594, 66);
+            this.RichTextBoxReadData.Name = "RichTextBoxReadData";
+            this.RichTextBoxReadData.Size = new System.Drawing.Size(166, 36);
+            this.RichTextBoxReadData.TabIndex = 51;
+            this.RichTextBoxReadData.Text = "";
             // 
             // TestDesfireWrapper
             // 
             this.AutoScaleMode = global::System.Windows.Forms.AutoScaleMode.None;
             this.ClientSize = new System.Drawing.Size(0, 0);
             this.ControlBox = false;
-            this.Controls.Add(this.richTextBox1);
+            this.Controls.Add(this.RichTextBoxReadData);
             this.Controls.Add(this.ReadData);
-            this.Controls.Add(this.label1);
+            this.Controls.Add(this.LabelCustomerNumber);
             this.Controls.Add(this.SaveData);
-            this.Controls.Add(this.textBox1);
+            this.Controls.Add(this.TextBoxCustomerNumber);
             this.Controls.Add(this.SplitContainterMainPanel);
             this.FormBorderStyle = global::System.Windows.Forms.FormBorderStyle.None;
             this.MaximizeBox = false;

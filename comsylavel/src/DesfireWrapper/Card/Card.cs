@@ -200,58 +200,44 @@ namespace com.sylavel.DesfireWrapper
                     byte[] DES_NEWKEY = CardKey("CardKey");
                     byte[] DES_MASTERKEY = CardKey("CardMasterKey");
 
-                    var selectResult = channel.SelectApplication(APPLICATION_MASTER);
-                    var selectMessage = DesfireCard.GetErrorMessage(selectResult);
+                    channel.SelectApplication(APPLICATION_MASTER);
 
                     // Formatting needs master-key authentication inside the selected master
                     // application.
-                    var authenticateResult = channel.Authenticate(0, DES_MASTERKEY);
-                    var authenticateMessage = DesfireCard.GetErrorMessage(authenticateResult);
+                    channel.Authenticate(0, DES_MASTERKEY);
 
-                    var formatResult = channel.FormatPICC();
-                    var formatMessage = DesfireCard.GetErrorMessage(formatResult);
+                    channel.FormatPICC();
 
                     Byte keyAndConfig = new Byte();
                     Byte keyCount = new Byte();
-                    var keySettingsResult = channel.GetKeySettings(ref keyAndConfig, ref keyCount);
-                    var keySettingsMessage = DesfireCard.GetErrorMessage(keySettingsResult);
+                    channel.GetKeySettings(ref keyAndConfig, ref keyCount);
 
-                    var changeSettingsResult = channel.ChangeKeySettings(0x0);
-                    var changeSettingsMessage = DesfireCard.GetErrorMessage(changeSettingsResult);
+                    channel.ChangeKeySettings(0x0);
 
                     // The application is created with key settings 15 and one key.
-                    var createResult = channel.CreateApplication(appid, 15, 1);
-                    var createMessage = DesfireCard.GetErrorMessage(createResult);
-                    var selectAppResult = channel.SelectApplication(appid);
-                    var selectAppMessage = DesfireCard.GetErrorMessage(selectAppResult);
+                    channel.CreateApplication(appid, 15, 1);
+                    channel.SelectApplication(appid);
 
                     //Creating standard File
                     Byte FileId = 4;
                     Byte CommMode = 3;
                     UInt16 AccessRights = UInt16.Parse("0000", System.Globalization.NumberStyles.AllowHexSpecifier);
-                    var createFileResult = channel.CreateStdDataFile(FileId, CommMode, AccessRights, 100);
-                    var createFileMessage = DesfireCard.GetErrorMessage(createFileResult);
+                    channel.CreateStdDataFile(FileId, CommMode, AccessRights, 100);
 
                     var fileType = new Byte();
-                    var filesettings = channel.GetFileSettings(FileId,ref fileType, ref CommMode, ref AccessRights, null);
-                    var fileSettingsMessage = DesfireCard.GetErrorMessage(filesettings);
+                    channel.GetFileSettings(FileId,ref fileType, ref CommMode, ref AccessRights, null);
 
 
                     //Changing Key...
-                    var reauthenticateResult = channel.Authenticate(0, DES_KEY);
-                    var reauthenticateMessage = DesfireCard.GetErrorMessage(reauthenticateResult);
-                    var changeKeyResult = channel.ChangeKey(0, DES_NEWKEY, null);
-                    var changeKeyMessage = DesfireCard.GetErrorMessage(changeKeyResult);
+                    channel.Authenticate(0, DES_KEY);
+                    channel.ChangeKey(0, DES_NEWKEY, null);
 
                     // After the key change, the session has to authenticate with the new key
                     // before writing.
-                    var newAuthenticateResult = channel.Authenticate(0, DES_NEWKEY);
-                    var newAuthenticateMessage = DesfireCard.GetErrorMessage(newAuthenticateResult);
+                    channel.Authenticate(0, DES_NEWKEY);
 
 
                     var numcode = channel.WriteData(FileId, CommMode, 0, (UInt32)writedata.Length, writedata);
-
-                    var errormsg = DesfireCard.GetErrorMessage(numcode);
 
                     if (numcode == 0)
                         return "Success";
@@ -295,12 +281,7 @@ namespace com.sylavel.DesfireWrapper
                         Byte[] carddata = new Byte[20];
                         UInt32 count = 0;
 
-                        var file_no = Convert.ToUInt32(0x0f);
-
-                        int numcode = channel.ReadData(4, file_no, carddata, ref count);
-
-                        var errorMessage = DesfireCard.GetErrorMessage(numcode);
-
+                        int numcode = channel.ReadData(4, 0x0f, carddata, ref count);
 
                         string str = System.Text.Encoding.UTF8.GetString(carddata);
                         if (numcode == 0)
@@ -332,13 +313,9 @@ namespace com.sylavel.DesfireWrapper
 
                 var keyholding = channel.Authenticate(0, DES_KEY);
 
-                var keyholdstr = DesfireCard.GetErrorMessage(keyholding);
-
                 if (keyholding == 0)
                 {
-                    var keychange = channel.ChangeKey(0, DES_NEWKEY, null);
-
-                    var keychangestr = DesfireCard.GetErrorMessage(keychange);
+                    channel.ChangeKey(0, DES_NEWKEY, null);
                 }
 
 

@@ -110,7 +110,7 @@ namespace com.sylavel.DesfireWrapper.Card
         /// The output is a fresh random 16-byte IV followed by the CBC ciphertext. A reader must
         /// split off the first 16 bytes to decrypt. For example, "hi" gives 16 + 16 = 32 bytes.
         /// </summary>
-        public byte[] Aes_Encrypt2(string plainText)
+        public byte[] Aes_Encrypt(string plainText)
         {
             byte[] encrypted;
             string key = "KEY_PLACEHOLDER!";
