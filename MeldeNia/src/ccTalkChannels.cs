@@ -20,7 +20,7 @@ namespace MeldeNia
                         if (value < 50)
                             return ""; // don't know what those tokens are worth, skipping them
 
-                        double euroValue = (double)value / 100.0;
+                        double euroValue = value / 100.0;
 
                         if (euroValue < 1)
                         {
