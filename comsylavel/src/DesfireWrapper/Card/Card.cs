@@ -221,7 +221,7 @@ namespace com.sylavel.DesfireWrapper
                     //Creating standard File
                     Byte FileId = 4;
                     Byte CommMode = 3;
-                    UInt16 AccessRights = UInt16.Parse("0000", System.Globalization.NumberStyles.AllowHexSpecifier);
+                    UInt16 AccessRights = 0x0000;
                     channel.CreateStdDataFile(FileId, CommMode, AccessRights, 100);
 
                     var fileType = new Byte();
